@@ -87,6 +87,7 @@ namespace ElizaMobile
             this.Controls.Add(this.picUsageWarning);
             this.Name = "UsageWarning";
             this.Text = "Mobliza™";
+            this.Load += new System.EventHandler(this.UsageWarning_Load);
             this.Resize += new System.EventHandler(this.UsageWarning_Resize);
             this.ResumeLayout(false);
 

@@ -483,7 +483,7 @@ namespace ElizaMobile
             this.lblMoblizaVersion.Font = new System.Drawing.Font("Calibri", 14F, System.Drawing.FontStyle.Regular);
             this.lblMoblizaVersion.Location = new System.Drawing.Point(6, 205);
             this.lblMoblizaVersion.Name = "lblMoblizaVersion";
-            this.lblMoblizaVersion.Size = new System.Drawing.Size(220, 20);
+            this.lblMoblizaVersion.Size = new System.Drawing.Size(220, 24);
             this.lblMoblizaVersion.Text = "(version)";
             this.lblMoblizaVersion.TextAlign = System.Drawing.ContentAlignment.TopCenter;
             // 
@@ -542,7 +542,9 @@ namespace ElizaMobile
 
             if (input != String.Empty)
             {
-                tbxEliza.Text = tbxEliza.Text + GetAnswer(input);
+                // The answer is fetched first, since "restart" resets the transcript.
+                string answer = GetAnswer(input);
+                tbxEliza.Text = tbxEliza.Text + answer;
                 scrollToEnd(this.tbxEliza);
                 tbxYou.Text = String.Empty;
             }
