@@ -61,13 +61,13 @@ namespace ElizaMobile.Tests
                     messages.SelectedIndex = 0;
                     g.click("btnAwayMessageRemove");
                 }
-                Assert.Equal(1, messages.Items.Count);
+                Assert.Single(messages.Items);
                 Assert.Empty(g.dialogs.FindAll(d => d == "Whoops"));
 
                 messages.SelectedIndex = 0;
                 g.click("btnAwayMessageRemove");
                 Assert.True(Gui.waitFor(() => g.dialogs.Contains("Whoops")));
-                Assert.Equal(1, Gui.query("select * from AwayMessages").Rows.Count);
+                Assert.Single(Gui.query("select * from AwayMessages").Rows);
             });
         }
 

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlServerCe;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using ElizaMobile;
 
 namespace ElizaMobile.Tests
 {
@@ -91,7 +91,7 @@ namespace ElizaMobile.Tests
         /// </summary>
         private void handleDialogs()
         {
-            foreach (Form dialog in new List<Form>(openForms()))
+            foreach (Form dialog in Application.OpenForms.Cast<Form>().ToList())
             {
                 if ((dialog == form) || !dialog.Visible || handled.Contains(dialog))
                     continue;
@@ -106,12 +106,6 @@ namespace ElizaMobile.Tests
                         answered.Close();
                 });
             }
-        }
-
-        private static IEnumerable<Form> openForms()
-        {
-            foreach (Form open in Application.OpenForms)
-                yield return open;
         }
 
         private static void resetDatabase(Action seed)
@@ -136,12 +130,14 @@ namespace ElizaMobile.Tests
             }
         }
 
-        public static DataTable query(string sql)
+        public static DataTable query(string sql, params SqlCeParameter[] parameters)
         {
             DataTable table = new DataTable();
             using (SqlCeConnection connection = connect())
             {
-                new SqlCeDataAdapter(new SqlCeCommand(sql, connection)).Fill(table);
+                SqlCeCommand command = new SqlCeCommand(sql, connection);
+                command.Parameters.AddRange(parameters);
+                new SqlCeDataAdapter(command).Fill(table);
             }
             return table;
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Data.SqlServerCe;
 using System.IO;
 using System.Windows.Forms;
 using ElizaMobile.MoblizzaDataSetTableAdapters;
@@ -11,7 +12,8 @@ namespace ElizaMobile.Tests
     {
         private static DataTable stored(string phoneNumber)
         {
-            return Gui.query("select messageSender, messageText from Conversations where phoneNumber = '" + phoneNumber + "' order by messageTimeStamp");
+            return Gui.query("select messageSender, messageText from Conversations where phoneNumber = @phoneNumber order by messageTimeStamp",
+                new SqlCeParameter("@phoneNumber", phoneNumber));
         }
 
         [Fact]

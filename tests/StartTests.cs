@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Text.RegularExpressions;
@@ -17,10 +18,10 @@ namespace ElizaMobile.Tests
                 Assert.Equal(new[] { "Mobliza™ (UsageWarning)" }, g.dialogs.ToArray());
                 Assert.True(g.form.Visible);
 
-                TabControl tabs = g.get<TabControl>("tabs");
-                Assert.Equal(new[] { "Mobliza", "Auto", "Away", "Help", "?" },
-                    Array.ConvertAll(new TabPage[] { tabs.TabPages[0], tabs.TabPages[1], tabs.TabPages[2], tabs.TabPages[3], tabs.TabPages[4] }, p => p.Text));
-                Assert.Equal(5, tabs.TabCount);
+                List<string> tabs = new List<string>();
+                foreach (TabPage tab in g.get<TabControl>("tabs").TabPages)
+                    tabs.Add(tab.Text);
+                Assert.Equal(new[] { "Mobliza", "Auto", "Away", "Help", "?" }, tabs.ToArray());
 
                 string help = File.ReadAllText(Path.Combine(Gui.folder, "AboutMobliza.txt"));
                 Assert.Equal(help.Replace("\n", Environment.NewLine), g.get<TextBox>("tbxHelp").Text);
