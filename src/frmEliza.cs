@@ -733,11 +733,11 @@ namespace ElizaMobile
                         // refresh the conversation dataBinding
 						dataRow = (DataRowView)cbxConversations.SelectedItem;
 						// buildConversationsDropdown replaces the DataSource, which resets the
-						// selection. The index is saved here and restored after, and dataRow is
-						// taken before the rebuild for the same reason.
-						Int32 lastSelection = cbxConversations.SelectedIndex;
+						// selection. The chosen entry is found again by its name after the rebuild,
+						// since a new contact can move it, and dataRow is taken before the rebuild.
+						String lastSelection = dataRow[1].ToString();
                         buildConversationsDropdown();
-						cbxConversations.SelectedIndex = lastSelection;
+						cbxConversations.SelectedIndex = cbxConversations.FindStringExact(lastSelection);
 
 						populateAwayConversation(dataRow[0].ToString());
 						// NeatoFade sleeps on the UI thread, so this handler returns only after
@@ -1034,6 +1034,7 @@ namespace ElizaMobile
             DataRow rw;
             _dtbConversationsList.Columns.Add("phoneNumber", System.Type.GetType("System.String"));
             _dtbConversationsList.Columns.Add("contactName", System.Type.GetType("System.String"));
+            _dtbConversationsList.Columns.Add("messageSender", System.Type.GetType("System.String"));
             _dtbConversationsList.AcceptChanges();
 
             for (Int32 i = 0; i < dtb.Rows.Count; i++)
@@ -1046,6 +1047,7 @@ namespace ElizaMobile
                     ? dtb.Rows[i]["phoneNumber"].ToString()
                     : string.Format("{0} ({1})",
                         dtb.Rows[i]["messageSender"].ToString(), dtb.Rows[i]["phoneNumber"].ToString());
+                rw[2] = dtb.Rows[i]["messageSender"].ToString();
 
                 _dtbConversationsList.Rows.Add(rw);
                 _dtbConversationsList.AcceptChanges();
@@ -1589,6 +1591,15 @@ namespace ElizaMobile
                     SendSMS(cbxConversations.SelectedValue.ToString(),
                             input);
 
+                    // A contact listed only from the database is added as ReceiveSMS adds a
+                    // new one, under the sender name stored for it.
+                    if (!_conversationsAway.Keys.Contains(cbxConversations.SelectedValue.ToString()))
+                    {
+                        _conversationsAway.Add(cbxConversations.SelectedValue.ToString(), new AwayConversation());
+                        _conversationsAway[cbxConversations.SelectedValue.ToString()].senderName = ((DataRowView)cbxConversations.SelectedItem)["messageSender"].ToString();
+                        _conversationsAway[cbxConversations.SelectedValue.ToString()].senderPhoneNumber = cbxConversations.SelectedValue.ToString();
+                    }
+
                     _conversationsAway[cbxConversations.SelectedValue.ToString()].AddMessage(
                         string.Format("{0} {1} [self]> {2}", DateTime.Now.ToShortDateString(), DateTime.Now.ToShortTimeString(), input));
                     // A manual reply counts as a ping, holding off the automatic away reply to
@@ -1629,6 +1640,14 @@ namespace ElizaMobile
                     frmOptions.phoneNumber = cbxConversations.SelectedValue.ToString();
                     frmOptions.ShowDialog();
                     frmOptions.Dispose();
+
+                    // The options can clear conversations, so the dropdown is rebuilt from what
+                    // is stored. The chosen entry stays chosen while it is still listed, else
+                    // the "(Log)" row is chosen.
+                    String lastSelection = cbxConversations.Text;
+                    buildConversationsDropdown();
+                    cbxConversations.SelectedIndex = Math.Max(0, cbxConversations.FindStringExact(lastSelection));
+                    populateAwayConversation(cbxConversations.SelectedValue.ToString());
                 }
                 return;
             }

@@ -90,6 +90,8 @@ namespace ElizaMobile.Tests
         {
             Gui.Run(delegate (Gui g)
             {
+                ComboBox conversations = g.get<ComboBox>("cbxConversations");
+                g.toggle("chkModeAway");
                 g.onDialog = dialog => { Gui.click(dialog, "btnClearConversation"); return true; };
                 g.chooseConversation("Ann (5551234)");
                 g.doubleClickAwayLog();
@@ -97,11 +99,18 @@ namespace ElizaMobile.Tests
                 DataTable left = Gui.query("select phoneNumber from Conversations");
                 Assert.Equal(1, left.Rows.Count);
                 Assert.Equal("5559999", left.Rows[0][0]);
+                Assert.Equal(new[] { "(Log)", "5559999" }, entries(conversations).ToArray());
+
+                // A text after the clear is handled.
+                Gui.sendSMS("5559999", "", "still there?");
+                Assert.True(Gui.waitFor(() => Gui.query("select * from Conversations").Rows.Count == 3));
+                Assert.Equal(new[] { "(Log)", "5559999" }, entries(conversations).ToArray());
 
                 g.onDialog = dialog => { Gui.click(dialog, "btnClearAllConversations"); return true; };
                 g.chooseConversation("5559999");
                 g.doubleClickAwayLog();
                 Assert.Equal(0, Gui.query("select * from Conversations").Rows.Count);
+                Assert.Equal(new[] { "(Log)" }, entries(conversations).ToArray());
             }, storeConversations);
         }
     }

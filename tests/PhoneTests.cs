@@ -74,6 +74,15 @@ namespace ElizaMobile.Tests
                 Assert.Contains("Bob Stone ", log);
                 Assert.Contains(" [Away]> are you there?", log);
                 Assert.Contains(" [Away]> hello?", log);
+
+                // A new contact that sorts first leaves the chosen one chosen.
+                ComboBox conversations = g.get<ComboBox>("cbxConversations");
+                g.chooseConversation("Stone (5554444)");
+                Gui.sendSMS("5550000", "Ann Adams", "hi");
+                Assert.True(Gui.waitFor(() => Gui.outbox().Length == 2));
+                Assert.Equal(3, conversations.Items.Count);
+                Assert.Equal("Stone (5554444)", conversations.Text);
+                Assert.EndsWith("> hello?" + Environment.NewLine, g.get<TextBox>("tbxAwayLog").Text);
             });
         }
 
@@ -115,7 +124,21 @@ namespace ElizaMobile.Tests
                 Gui.sendSMS("5555555", "Cy Young", "ok");
                 Assert.True(Gui.waitFor(() => stored("5555555").Rows.Count == 4));
                 Assert.Equal(2, Gui.outbox().Length);
-            });
+
+                // A contact stored by an earlier run is replied to the same way.
+                g.chooseConversation("Smith (5551234)");
+                g.type("tbxSMS", "see you at noon");
+                g.click("btnSaySMS");
+                Assert.Equal("5551234\tsee you at noon", Gui.outbox()[2]);
+                Assert.Equal("Smith", stored("5551234").Rows[1][0]);
+                Assert.EndsWith(" [self]> see you at noon", (string)stored("5551234").Rows[1][1]);
+                Assert.Equal(3, g.get<ComboBox>("cbxConversations").Items.Count);
+                Assert.EndsWith("> see you at noon" + Environment.NewLine, g.get<TextBox>("tbxAwayLog").Text);
+
+                Gui.sendSMS("5551234", "John Smith", "great");
+                Assert.True(Gui.waitFor(() => stored("5551234").Rows.Count == 3));
+                Assert.Equal(3, Gui.outbox().Length);
+            }, () => new ConversationsTableAdapter().InsertConversation("5551234", "Smith", "lunch?"));
         }
 
         [Fact]
