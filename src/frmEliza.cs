@@ -795,10 +795,6 @@ namespace ElizaMobile
             tr.Close();
             tr.Dispose();
 
-            tbxEliza.Text = "Hey, I'm Mobliza. How may I help you?" + Environment.NewLine;
-            tbxYou.Text = String.Empty;
-            tbxYou.Focus();
-
             return objEliza;
         }
 
@@ -807,8 +803,9 @@ namespace ElizaMobile
         /// </summary>
         private void restartEliza(ref Eliza ElizaInstance)
         {
-            tbxEliza.Text = String.Empty;
+            tbxEliza.Text = "Hey, I'm Mobliza. How may I help you?" + Environment.NewLine;
             tbxYou.Text = String.Empty;
+            tbxYou.Focus();
 
             ElizaInstance = createEliza();
         }
@@ -1101,7 +1098,7 @@ namespace ElizaMobile
             // converted.
             tbxHelp.Text = strHelpFileContents.Replace("\n", Environment.NewLine);
             
-            _objEliza = createEliza();
+            restartEliza(ref _objEliza);
 
             awayMessagesTableAdapter.Fill(this.moblizzaDataSet.AwayMessages);
             this.buildConversationsDropdown();
@@ -1284,7 +1281,8 @@ namespace ElizaMobile
         /// </summary>
         private void NeatoFade(Control itemToFade, int FadeType, bool fadeTextToo)
         {
-            // The original text colour is restored at the end; the back colour is not.
+            // The original text colour is restored at the end; the back colour ends at the shade it
+            // started from.
             Color originalColor = itemToFade.ForeColor;
             // Only the red channel is read, so a coloured back colour ends as a grey shade.
             int greyShade = (int)itemToFade.BackColor.R;
@@ -1308,7 +1306,7 @@ namespace ElizaMobile
                     }
                     else
                     {
-                        for (int i = maxShade; i > greyShade; i--)
+                        for (int i = maxShade; i >= greyShade; i--)
                         {
                             itemToFade.BackColor = Color.FromArgb((byte)i, (byte)i, (byte)i);
                             itemToFade.ForeColor = Color.FromArgb((byte)i, (byte)i, (byte)i);
@@ -1357,7 +1355,7 @@ namespace ElizaMobile
                             itemToFade.ForeColor = Color.FromArgb((byte)i, (byte)i, (byte)i);
                             System.Threading.Thread.Sleep(delaySpeed);
                         }
-                        for (int i = maxShade; i > greyShade; i--) // up
+                        for (int i = maxShade; i >= greyShade; i--) // up
                         {
                             itemToFade.BackColor = Color.FromArgb((byte)i, (byte)i, (byte)i);
                             itemToFade.ForeColor = Color.FromArgb((byte)i, (byte)i, (byte)i);
@@ -1531,7 +1529,7 @@ namespace ElizaMobile
                     adapter = null;
 
                     this.RefreshAwayMessages();
-                    this.cbxAwayMessages.SelectedText = this.tbxAwayMessage.Text.Trim();
+                    this.cbxAwayMessages.SelectedIndex = this.cbxAwayMessages.FindStringExact(this.tbxAwayMessage.Text.Trim());
                 }
 
                 tbxAwayMessage.Enabled = false;
