@@ -784,8 +784,8 @@ namespace ElizaMobile
         }
 
         /// <summary>
-        /// Builds a bot from Mobliza_Standard.dat in the app folder. It also resets the chat tab's
-        /// text and input box, including when called for an Auto mode conversation.
+        /// Builds a bot from Mobliza_Standard.dat in the app folder. The chat tab is left alone, so
+        /// it also serves an Auto mode conversation.
         /// </summary>
         private Eliza createEliza()
         {
