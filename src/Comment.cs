@@ -23,15 +23,15 @@ namespace ElizaMobile
             // get the phrases
             for (; ; )
             {
-                string phraseVar = reader.ReadLine();
+                string phrase = reader.ReadLine();
 
-                if (phraseVar.Equals("ANSWER"))
+                if (phrase.Equals("ANSWER"))
                 {
                     break;
                 }
                 else
                 {
-                    phrases.Add(phraseVar.ToUpper());
+                    phrases.Add(phrase.ToUpper());
                 }
             }
 

@@ -76,22 +76,22 @@ namespace ElizaMobile.SMS
 
                 // Destination address block: a 4-byte address type of 0, then the number as
                 // UTF-16. The untouched zero bytes after it end the string.
-                byte[] ba = new byte[512 + 4];
+                byte[] baDestinationAddress = new byte[512 + 4];
 
                 unsafe
                 {
                     // Pinning keeps pb valid for the native call. This needs the project built
                     // with unsafe code allowed.
-                    fixed (byte* pb = ba)
+                    fixed (byte* pb = baDestinationAddress)
                     {
                         byte* p = pb;
 
                         Marshal.WriteInt32((IntPtr)p, 0);
                         p += 4;
 
-                        byte[] bc = UnicodeEncoding.Unicode.GetBytes(sPhoneNumber);
+                        byte[] baPhoneNumber = UnicodeEncoding.Unicode.GetBytes(sPhoneNumber);
 
-                        foreach (byte b in bc)
+                        foreach (byte b in baPhoneNumber)
                         {
                             Marshal.WriteByte((IntPtr)p, b);
                             p++;
