@@ -1285,7 +1285,7 @@ namespace ElizaMobile
             // started from.
             Color originalColor = itemToFade.ForeColor;
             // Only the red channel is read, so a coloured back colour ends as a grey shade.
-            int greyShade = (int)itemToFade.BackColor.R;
+            int greyShade = itemToFade.BackColor.R;
             int maxShade = 255;
             // The step delay in milliseconds is R/50, with a floor of 1. WhiteSmoke (245) gives 4
             // ms over 11 steps each way, and Gainsboro (220) gives 4 ms over 36 steps. Everything
@@ -1300,7 +1300,7 @@ namespace ElizaMobile
                     {
                         for (int i = maxShade; i >= greyShade; i--)
                         {
-                            itemToFade.BackColor = Color.FromArgb((byte)i, (byte)i, (byte)i);
+                            itemToFade.BackColor = Color.FromArgb(i, i, i);
                             System.Threading.Thread.Sleep(delaySpeed);
                         }
                     }
@@ -1308,8 +1308,8 @@ namespace ElizaMobile
                     {
                         for (int i = maxShade; i >= greyShade; i--)
                         {
-                            itemToFade.BackColor = Color.FromArgb((byte)i, (byte)i, (byte)i);
-                            itemToFade.ForeColor = Color.FromArgb((byte)i, (byte)i, (byte)i);
+                            itemToFade.BackColor = Color.FromArgb(i, i, i);
+                            itemToFade.ForeColor = Color.FromArgb(i, i, i);
                             System.Threading.Thread.Sleep(delaySpeed);
                         }
                     }
@@ -1319,7 +1319,7 @@ namespace ElizaMobile
                     {
                         for (int i = greyShade; i <= maxShade; i++)
                         {
-                            itemToFade.BackColor = Color.FromArgb((byte)i, (byte)i, (byte)i);
+                            itemToFade.BackColor = Color.FromArgb(i, i, i);
                             System.Threading.Thread.Sleep(delaySpeed);
                         }
                     }
@@ -1327,8 +1327,8 @@ namespace ElizaMobile
                     {
                         for (int i = greyShade; i <= maxShade; i++)
                         {
-                            itemToFade.BackColor = Color.FromArgb((byte)i, (byte)i, (byte)i);
-                            itemToFade.ForeColor = Color.FromArgb((byte)i, (byte)i, (byte)i);
+                            itemToFade.BackColor = Color.FromArgb(i, i, i);
+                            itemToFade.ForeColor = Color.FromArgb(i, i, i);
                             System.Threading.Thread.Sleep(delaySpeed);
                         }
                     }
@@ -1338,12 +1338,12 @@ namespace ElizaMobile
                     {
                         for (int i = greyShade; i <= maxShade; i++) // down
                         {
-                            itemToFade.BackColor = Color.FromArgb((byte)i, (byte)i, (byte)i);
+                            itemToFade.BackColor = Color.FromArgb(i, i, i);
                             System.Threading.Thread.Sleep(delaySpeed);
                         }
                         for (int i = maxShade; i >= greyShade; i--) // up
                         {
-                            itemToFade.BackColor = Color.FromArgb((byte)i, (byte)i, (byte)i);
+                            itemToFade.BackColor = Color.FromArgb(i, i, i);
                             System.Threading.Thread.Sleep(delaySpeed);
                         }
                     }
@@ -1351,14 +1351,14 @@ namespace ElizaMobile
                     {
                         for (int i = greyShade; i <= maxShade; i++) // down
                         {
-                            itemToFade.BackColor = Color.FromArgb((byte)i, (byte)i, (byte)i);
-                            itemToFade.ForeColor = Color.FromArgb((byte)i, (byte)i, (byte)i);
+                            itemToFade.BackColor = Color.FromArgb(i, i, i);
+                            itemToFade.ForeColor = Color.FromArgb(i, i, i);
                             System.Threading.Thread.Sleep(delaySpeed);
                         }
                         for (int i = maxShade; i >= greyShade; i--) // up
                         {
-                            itemToFade.BackColor = Color.FromArgb((byte)i, (byte)i, (byte)i);
-                            itemToFade.ForeColor = Color.FromArgb((byte)i, (byte)i, (byte)i);
+                            itemToFade.BackColor = Color.FromArgb(i, i, i);
+                            itemToFade.ForeColor = Color.FromArgb(i, i, i);
                             System.Threading.Thread.Sleep(delaySpeed);
                         }
                     }
